@@ -68,15 +68,17 @@ namespace TELRAVIK.Wia.Toolbox
         public static string ListToString<T>(IEnumerable<T> tokens, string delimiter, ConvertToString<T> convertingFunction)
         {
             StringBuilder result = new StringBuilder();
+            bool isFirstToken = true;
             foreach (T token in tokens)
             {
-                // The separator is added only once output is non-empty. A leading token that
-                // converts to an empty string therefore gets no separator after it: ["", "a"] with
-                // "," gives "a".
-                if (result.Length > 0)
+                // The separator goes between every two tokens, whatever they convert to: ["", "a"]
+                // with "," gives ",a".
+                if (!isFirstToken)
                 {
                     result.Append(delimiter);
                 }
+
+                isFirstToken = false;
 
                 result.Append(convertingFunction(token));
             }
