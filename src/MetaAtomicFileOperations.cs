@@ -145,13 +145,21 @@ namespace TELRAVIK.Wia.Toolbox
                 }
 
                 // Rename the source file to the existing target file.
-                File.Move(sourceFileName: sourceFileFullPath, destFileName: targetFileFullPath);
+                try
+                {
+                    File.Move(sourceFileName: sourceFileFullPath, destFileName: targetFileFullPath);
+                }
+                catch when (File.Exists(path: altFileFullPath))
+                {
+                    // Move the previous target back from the alternate file before failing.
+                    File.Move(sourceFileName: altFileFullPath, destFileName: targetFileFullPath);
+                    throw;
+                }
 
-                // Delete the alternate file, if it exists.
-                File.Delete(path: altFileFullPath);
+                // Delete the alternate file, if it exists. The replace has completed, so an alt file
+                // that cannot be deleted is left for a later replace or recovery to delete.
+                DeleteAtomicHelperFiles(directoryFullPath, AtomicFileType.AltFile, uniqueFileNamePrefix);
 
-                // If the alt file cannot be deleted, the move has still happened, but the catch
-                // below reports false for a replace that completed.
                 return true;
             }
             catch
@@ -221,6 +229,12 @@ namespace TELRAVIK.Wia.Toolbox
                     {
                         // Perform remaining operation to complete file replace.
                         File.Move(atomicTempFiles.First(), targetFileFullPath);
+                    }
+                    else if (altFilesExist && atomicTempFiles.Count() == 0)
+                    {
+                        // The replace stopped before the source reached the target: restore the
+                        // previous target from the alt file.
+                        File.Move(atomicAltFiles.First(), targetFileFullPath);
                     }
                 }
 

@@ -25,7 +25,7 @@ namespace TELRAVIK.Wia.Toolbox.Tests
         }
 
         /// <summary>
-        /// A replace with a missing source fails and leaves the target as it was.
+        /// A replace with a missing source, or whose source move fails, fails and leaves the target as it was.
         /// </summary>
         [Fact]
         public void ReplaceFileAtomicWithMissingSourceLeavesTarget()
@@ -35,6 +35,11 @@ namespace TELRAVIK.Wia.Toolbox.Tests
             Assert.False(MetaAtomicFileOperations.ReplaceFileAtomic(this.Root, "missing.xml", "data.xml", "Data"));
 
             Assert.Equal("old", File.ReadAllText(target));
+
+            Assert.False(MetaAtomicFileOperations.ReplaceFileAtomic(this.Root, "data.xml", "data.xml", "Data"));
+
+            Assert.Equal("old", File.ReadAllText(target));
+            Assert.Equal(new[] { target }, Directory.GetFiles(this.Root));
         }
 
         /// <summary>
@@ -78,7 +83,7 @@ namespace TELRAVIK.Wia.Toolbox.Tests
 
         /// <summary>
         /// With the target missing, an alt file and one temp file, recovery promotes the temp file;
-        /// with two temp files it leaves every helper file.
+        /// with an alt file alone it restores the alt file; with two temp files it leaves every helper file.
         /// </summary>
         [Fact]
         public void WriteAndRecoverConstructorRecoversFromCrash()
@@ -90,6 +95,14 @@ namespace TELRAVIK.Wia.Toolbox.Tests
             new MetaAtomicFileOperations.MetaAtomicFileWriteAndRecover(target, "Data");
 
             Assert.Equal("new", File.ReadAllText(target));
+            Assert.Equal(new[] { target }, Directory.GetFiles(this.Root));
+
+            File.Delete(target);
+            this.Write("Data.Alt.abcdefgh.atm", "old");
+
+            new MetaAtomicFileOperations.MetaAtomicFileWriteAndRecover(target, "Data");
+
+            Assert.Equal("old", File.ReadAllText(target));
             Assert.Equal(new[] { target }, Directory.GetFiles(this.Root));
 
             File.Delete(target);
