@@ -230,10 +230,10 @@ namespace TELRAVIK.Wia.Toolbox
                         // Perform remaining operation to complete file replace.
                         File.Move(atomicTempFiles.First(), targetFileFullPath);
                     }
-                    else if (altFilesExist && atomicTempFiles.Count() == 0)
+                    else if (altFilesExist)
                     {
-                        // The replace stopped before the source reached the target: restore the
-                        // previous target from the alt file.
+                        // No temp file: the replace stopped before the source reached the target, so
+                        // restore the previous target from the alt file.
                         File.Move(atomicAltFiles.First(), targetFileFullPath);
                     }
                 }
