@@ -20,9 +20,7 @@ namespace TELRAVIK.Wia.Toolbox
         {
             foreach (var item in collection)
             {
-                // The constraint T : TThis makes the cast always succeed, because it is only an
-                // upcast.
-                self.Add((TThis)item);
+                self.Add(item);
             }
         }
 

@@ -5,7 +5,6 @@ namespace TELRAVIK.Wia.Toolbox
     using System.Linq;
     using System.Xml;
     using System.Xml.XPath;
-    using Exception = System.Exception;
 
     /// <summary>
     /// Class to retrieve XML attribute and element values.
