@@ -164,7 +164,7 @@ namespace TELRAVIK.Wia.Toolbox
             try
             {
                 // The path is wrapped in quotes so that spaces in it survive the /select argument.
-                System.Diagnostics.Process.Start("explorer.exe", "/select,\"" + dirAndFileName + "\"");
+                Process.Start("explorer.exe", "/select,\"" + dirAndFileName + "\"");
             }
             catch
             {

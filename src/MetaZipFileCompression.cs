@@ -24,7 +24,7 @@ namespace TELRAVIK.Wia.Toolbox
                 // Until the component is unlocked, nothing is opened and false is returned.
                 if (zip.IsUnlocked())
                 {
-                    if ((file != null) && System.IO.File.Exists(file))
+                    if ((file != null) && File.Exists(file))
                     {
                         if (zip.OpenZip(file))
                         {
