@@ -361,9 +361,9 @@ namespace TELRAVIK.Wia.Toolbox
 
                 // Delete failures end the loop early, so some files may remain. Callers tolerate
                 // partial cleanup.
-                foreach (var atomicTempFile in atomicFiles)
+                foreach (var atomicFile in atomicFiles)
                 {
-                    File.Delete(atomicTempFile);
+                    File.Delete(atomicFile);
                 }
             }
             catch
